@@ -149,8 +149,7 @@ namespace Ixtelin.Notifications
 			{
 				using (BinaryReader input = new BinaryReader(stream))
 				{
-					bool isAllAppMinimized = input.ReadBoolean();
-					return isAllAppMinimized;
+					return input.ReadBoolean();
 				}
 			}
 		}
