@@ -97,15 +97,15 @@ namespace Ixtelin.Notifications
 		public UpdateSubscriptionsHandler(ClientPipeSocket socket) : base(socket, RzServiceType.ActionService, Commands.UpdateSubscriptions)
 		{}
 
-		public void Execute(List<NotificationType> toSubscibe, List<NotificationType> toUnsubscribe)
+		public void Execute(List<NotificationType> toSubscribe, List<NotificationType> toUnsubscribe)
 		{
 			byte[] data;
 			using (MemoryStream stream = new MemoryStream())
 			{
 				using (BinaryWriter output = new BinaryWriter(stream))
 				{
-					output.Write(toSubscibe.Count);
-					foreach (NotificationType item in toSubscibe)
+					output.Write(toSubscribe.Count);
+					foreach (NotificationType item in toSubscribe)
 					{
 						output.Write((uint) item);
 					}
